@@ -21,11 +21,7 @@ namespace LethalCasinoTracker.Tests
         public static string ConfigFile(string folder) { return Path.Combine(folder, "BepInEx", "config", "LethalCasinoTracker.cfg"); }
         public static string RecordsFile(string folder) { return Path.Combine(folder, "BepInEx", "config", "LethalCasinoTracker.records.json"); }
 
-        public static string Run(string folder, params string[] commands)
-        {
-            Process p = Start(folder, "");
-            return Finish(p, commands);
-        }
+        public static string Run(string folder, params string[] commands) { return Finish(Start(folder, ""), commands); }
 
         public static Process Start(string folder, string args)
         {

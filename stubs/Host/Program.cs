@@ -108,6 +108,10 @@ public static class Program
             case "frames":
                 for (int i = 0; i < int.Parse(w[1]); i++) { Frame(); }
                 break;
+            case "clients":
+                // Bounded: at most about ten seconds over the network.
+                for (int i = 0; i < 2000 && _network.ConnectedClientsIds.Count <= int.Parse(w[1]); i++) { Frame(); }
+                break;
             case "session":
                 _network.Shutdown();
                 Frame();
