@@ -15,6 +15,7 @@ namespace LethalCasinoTracker.Tests
             {
                 Assert.Contains("Patched " + machine + ".UpdateScrapValueClientRpc", output);
             }
+            Assert.Contains("Patched LethalCasinoPlus ScrapController, ArcadeRules, FortuneWheelController, and CoinPusherController.", output);
             Assert.Contains("Lethal Casino Tracker loaded.", output);
             Assert.Contains("LCCT_HUD", output);
             Assert.Contains("LCCasinoChalkboard", output);

@@ -133,8 +133,13 @@ namespace Unity.Netcode
 
         public bool StartClient(string address, int port)
         {
+            // Like the transport, a client tries to connect for a while before it gives up.
+            for (int attempt = 1; ; attempt++)
+            {
+                try { _peers[ServerClientId] = new Peer(new TcpClient(address, port)); break; }
+                catch (SocketException) when (attempt < 50) { System.Threading.Thread.Sleep(100); }
+            }
             Begin(false);
-            _peers[ServerClientId] = new Peer(new TcpClient(address, port));
             return true;
         }
 

@@ -12,6 +12,7 @@ using System.Threading;
 using BepInEx;
 using GameNetcodeStuff;
 using LethalCasino.Custom;
+using LethalCasinoPlus;
 using TMPro;
 using Unity.Netcode;
 using UnityEngine;
@@ -19,7 +20,10 @@ using Object = UnityEngine.Object;
 
 public static class Program
 {
-    private static readonly string[] PluginAssemblies = { "LethalCasino", "LethalCasinoTracker" };
+    private static readonly string[] PluginAssemblies = { "LethalCasino", "LethalCasinoPlus", "LethalCasinoTracker" };
+    private static readonly ScrapController Scrap = new ScrapController();
+    private static readonly FortuneWheelController FortuneWheel = new FortuneWheelController();
+    private static readonly CoinPusherController CoinPusher = new CoinPusherController();
     private static readonly Dictionary<string, GrabbableObject> Items = new Dictionary<string, GrabbableObject>();
     private static NetworkManager _network;
     private static Action _start;
@@ -126,6 +130,28 @@ public static class Program
             case "pay":
                 NetworkBehaviour machine = Machine(w[1]);
                 machine.GetType().GetMethod("UpdateScrapValueClientRpc").Invoke(machine, new object[] { new NetworkBehaviourReference(Item(w[2], 0)), int.Parse(w[3]) });
+                break;
+            case "wager":
+                ReserveResult reserved = Scrap.ReserveCore(new WagerRequest { Owner = ulong.Parse(w[1]), Machine = int.Parse(w[2]), Value = int.Parse(w[3]) });
+                Scrap.Settle(reserved.Ticket, int.Parse(w[4]));
+                break;
+            case "arcade":
+                ArcadeRules.TryConsume(new ArcadeOutcome { Owner = ulong.Parse(w[1]), Machine = int.Parse(w[2]), PrizeValue = int.Parse(w[3]), Won = w[4] == "won", Refunded = w[4] == "refunded" });
+                break;
+            case "fortune":
+                FortuneWheel.state = new WheelState { Owner = ulong.Parse(w[1]), Prize = int.Parse(w[2]) };
+                FortuneWheel.TryPrize();
+                break;
+            case "spawn":
+                CasinoRewards.Spawn(int.Parse(w[1]));
+                break;
+            case "push":
+                player = Player(w[1]);
+                player.currentlyHeldObjectServer = Item("held" + w[1], 0);
+                player.currentlyHeldObjectServer.scrapValue = int.Parse(w[2]);
+                CoinPusher.coinCost = int.Parse(w[3]);
+                CoinPusher.Play(player.actualClientId);
+                Scrap.CreditPusher(player.actualClientId, int.Parse(w[4]));
                 break;
             default:
                 Console.WriteLine("! unknown command: " + w[0]);
