@@ -1,7 +1,9 @@
+using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using Xunit;
 using static LethalCasinoTracker.Tests.HostProgram;
 
@@ -14,8 +16,7 @@ namespace LethalCasinoTracker.Tests
         public void AClientGetsTheStateMadeBeforeItJoinedAndEachResultAfter()
         {
             int port = FreePort();
-            var host = Start(NewFolder(), "host " + port);
-            host.StandardInput.WriteLine("join 0 Alice\njoin 1 Bob\nbet slots 0 coin 10\npay slots coin 40\nclients 1\nframes 20\nbet roulette 1 cup 50\npay roulette cup 0\nframes 20");
+            var host = StartWithAResult(port, "join 1 Bob\nclients 1\nframes 20\nbet roulette 1 cup 50\npay roulette cup 0\nframes 20");
             string output = Finish(Start(NewFolder(), "client " + port), "join 0 Alice", "join 1 Bob", "land 71 Gordion", "casino 0 0 0 0", "frames 300", "show");
             Finish(host);
             Assert.Contains("Alice\t+30\n  Bob\t-50\n", output);
@@ -27,8 +28,7 @@ namespace LethalCasinoTracker.Tests
         public void TheHostAnswersRequestsAndIgnoresStateAndResultsSentToIt()
         {
             int port = FreePort();
-            var host = Start(NewFolder(), "host " + port);
-            host.StandardInput.WriteLine("join 0 Alice\nbet slots 0 coin 10\npay slots coin 40\nclients 1\nframes 100\npay slots coin 45\nland 71 Gordion\nshow");
+            var host = StartWithAResult(port, "clients 1\nframes 100\npay slots coin 45\nland 71 Gordion\nshow");
             using (TcpClient client = Connect(port))
             {
                 Wire wire = new Wire(client);
@@ -71,12 +71,22 @@ namespace LethalCasinoTracker.Tests
             server.Stop();
         }
 
+        /// <summary>A host on that port that has recorded Alice's +30, so that whoever joins after gets it as state.</summary>
+        private static Process StartWithAResult(int port, string then)
+        {
+            string folder = NewFolder();
+            Process host = Start(folder, "host " + port);
+            host.StandardInput.WriteLine("join 0 Alice\nbet slots 0 coin 10\npay slots coin 40\n" + then);
+            for (int i = 0; i < 100 && !File.Exists(RecordsFile(folder)); i++) { Thread.Sleep(100); }
+            return host;
+        }
+
         private static TcpClient Connect(int port)
         {
             for (int attempt = 1; ; attempt++)
             {
                 try { return new TcpClient("127.0.0.1", port) { ReceiveTimeout = 10000 }; }
-                catch (SocketException) when (attempt < 100) { System.Threading.Thread.Sleep(100); }
+                catch (SocketException) when (attempt < 100) { Thread.Sleep(100); }
             }
         }
 
