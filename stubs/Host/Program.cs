@@ -114,7 +114,8 @@ public static class Program
                 break;
             case "clients":
                 // Bounded: at most about ten seconds over the network.
-                for (int i = 0; i < 2000 && _network.ConnectedClientsIds.Count <= int.Parse(w[1]); i++) { Frame(); }
+                int clients = int.Parse(w[1]);
+                for (int i = 0; i < 2000 && _network.ConnectedClientsIds.Count <= clients; i++) { Frame(); }
                 break;
             case "session":
                 _network.Shutdown();
@@ -188,14 +189,9 @@ public static class Program
 
     private static NetworkBehaviour Machine(string kind)
     {
-        switch (kind)
-        {
-            case "blackjack": return Find<Blackjack>() ?? new GameObject("Blackjack").AddComponent<Blackjack>();
-            case "roulette": return Find<Roulette>() ?? new GameObject("Roulette").AddComponent<Roulette>();
-            case "slots": return Find<SlotMachine>() ?? new GameObject("SlotMachine").AddComponent<SlotMachine>();
-            case "wheel": return Find<TheWheel>() ?? new GameObject("TheWheel").AddComponent<TheWheel>();
-            default: throw new ArgumentException("no machine " + kind);
-        }
+        Type type = kind == "blackjack" ? typeof(Blackjack) : kind == "roulette" ? typeof(Roulette)
+            : kind == "slots" ? typeof(SlotMachine) : kind == "wheel" ? typeof(TheWheel) : throw new ArgumentException("no machine " + kind);
+        return (NetworkBehaviour)(Object.FindObjectOfType(type) ?? new GameObject(type.Name).AddComponent(type));
     }
 
     /// <summary>The player puts the item into the machine, which keeps its players in its own way.</summary>
@@ -219,14 +215,15 @@ public static class Program
     /// <summary>Each active canvas, a world-space one with its position and yaw, and its texts as plain lines.</summary>
     private static void Show()
     {
-        foreach (Canvas canvas in World.LiveComponents().OfType<Canvas>().Where(c => c.gameObject.activeInHierarchy))
+        List<Component> live = World.LiveComponents();
+        foreach (Canvas canvas in live.OfType<Canvas>().Where(c => c.gameObject.activeInHierarchy))
         {
             Transform t = canvas.transform;
             double yaw = (Math.Atan2(t.forward.x, t.forward.z) * 180.0 / Math.PI + 360.0) % 360.0;
             Console.WriteLine(canvas.renderMode == RenderMode.WorldSpace
                 ? canvas.gameObject.name + " at " + t.position.ToString("F1") + " yaw " + yaw.ToString("F0", CultureInfo.InvariantCulture)
                 : canvas.gameObject.name);
-            foreach (TextMeshProUGUI text in World.LiveComponents().OfType<TextMeshProUGUI>().Where(x => x.gameObject.activeInHierarchy && CanvasOf(x.transform) == canvas))
+            foreach (TextMeshProUGUI text in live.OfType<TextMeshProUGUI>().Where(x => x.gameObject.activeInHierarchy && CanvasOf(x.transform) == canvas))
             {
                 string plain = Regex.Replace(Regex.Replace(text.text, "<pos=[^>]*>", "\t"), "<[^>]+>", "");
                 foreach (string l in plain.Split('\n')) { Console.WriteLine("  " + l); }
