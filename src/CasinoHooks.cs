@@ -414,8 +414,8 @@ namespace LethalCasinoTracker
         }
 
         /// <summary>
-        /// When no player script matches, the result is still kept under the raw id with the name
-        /// "Player &lt;id&gt;".
+        /// When no player script matches, the result is still kept with the name "Player &lt;id&gt;",
+        /// under ulong.MaxValue less the id, since a raw client id can be another player's slot id.
         /// </summary>
         private static void RecordForActualClientId(ulong actualClientId, int delta, CasinoGameType game, int gameInstanceId)
         {
@@ -428,8 +428,8 @@ namespace LethalCasinoTracker
             else if (TrackerManager.Instance != null)
             {
                 string name = "Player " + actualClientId;
-                TrackerManager.Instance.RecordResolution(actualClientId, name, delta, game, gameInstanceId);
-                NetworkSync.BroadcastDelta(actualClientId, name, delta, game, gameInstanceId);
+                TrackerManager.Instance.RecordResolution(ulong.MaxValue - actualClientId, name, delta, game, gameInstanceId);
+                NetworkSync.BroadcastDelta(ulong.MaxValue - actualClientId, name, delta, game, gameInstanceId);
             }
         }
         /// <summary>

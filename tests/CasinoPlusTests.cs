@@ -31,6 +31,14 @@ namespace LethalCasinoTracker.Tests
         }
 
         [Fact]
+        public void AWagerSettledAfterItsOwnerLeftIsNotCountedForTheNewPlayerInThatSlot()
+        {
+            // Client 1 wagered and left; Bob now holds slot 1 as client 2.
+            string output = Run(NewFolder(), "join 0 Host", "join 1 Bob", "client 1 2", "land 71 Gordion", "wager 1 0 40 100", "show");
+            Assert.Contains("Host\n  Bob\n  ------------------------\n  CREW\t+60\n", output);
+        }
+
+        [Fact]
         public void OutcomesWithoutAPrizeAndRewardsOutsideTheWheelRecordNothing()
         {
             string folder = NewFolder();

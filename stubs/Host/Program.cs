@@ -88,6 +88,10 @@ public static class Program
                 player.isPlayerControlled = true;
                 player.isPlayerDead = false;
                 break;
+            case "client":
+                // Another network client in that slot, as when a player joins in the place one left.
+                Player(w[1]).actualClientId = ulong.Parse(w[2]);
+                break;
             case "die":
                 player = Player(w[1]);
                 player.isPlayerDead = true;
