@@ -428,8 +428,9 @@ namespace LethalCasinoTracker
             else if (TrackerManager.Instance != null)
             {
                 string name = "Player " + actualClientId;
-                TrackerManager.Instance.RecordResolution(ulong.MaxValue - actualClientId, name, delta, game, gameInstanceId);
-                NetworkSync.BroadcastDelta(ulong.MaxValue - actualClientId, name, delta, game, gameInstanceId);
+                ulong key = ulong.MaxValue - actualClientId;
+                TrackerManager.Instance.RecordResolution(key, name, delta, game, gameInstanceId);
+                NetworkSync.BroadcastDelta(key, name, delta, game, gameInstanceId);
             }
         }
         /// <summary>
