@@ -1,8 +1,3 @@
-using GameNetcodeStuff;
-using HarmonyLib;
-using Unity.Netcode;
-using UnityEngine;
-
 namespace LethalCasinoTracker
 {
     // Maps casino machine type names and machine ids to game types and friendly game names.

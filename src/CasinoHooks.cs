@@ -4,7 +4,6 @@ using System.Reflection;
 using GameNetcodeStuff;
 using HarmonyLib;
 using Unity.Netcode;
-using UnityEngine;
 
 namespace LethalCasinoTracker
 {

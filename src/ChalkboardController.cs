@@ -1,5 +1,4 @@
 using System;
-using GameNetcodeStuff;
 using HarmonyLib;
 using TMPro;
 using UnityEngine;
