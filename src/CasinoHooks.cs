@@ -76,8 +76,7 @@ namespace LethalCasinoTracker
             __state = default;
             try
             {
-                GrabbableObject g = null;
-                if (item.TryGet(out g) && g != null)
+                if (item.TryGet(out GrabbableObject g) && g != null)
                 {
                     __state.valid = true;
                     __state.grab = g;
@@ -163,11 +162,7 @@ namespace LethalCasinoTracker
                 case "TheWheel":
                     {
                         var f = GetField(t, "gamblingPlayer");
-                        if (f != null)
-                        {
-                            object v = f.GetValue(inst);
-                            if (v is PlayerControllerB) return (PlayerControllerB)v;
-                        }
+                        if (f != null && f.GetValue(inst) is PlayerControllerB p) return p;
                         break;
                     }
             }
@@ -188,8 +183,7 @@ namespace LethalCasinoTracker
                 if (sc == null) return -1;
                 var f = GetField(scType, "originalScrapValue");
                 if (f == null) return -1;
-                object v = f.GetValue(sc);
-                return v is int ? (int)v : -1;
+                return f.GetValue(sc) is int v ? v : -1;
             }
             catch { return -1; }
         }

@@ -34,8 +34,7 @@ namespace LethalCasinoTracker
             if (_building == null && Time.realtimeSinceStartup >= _nextSearch)
             {
                 _nextSearch = Time.realtimeSinceStartup + 1.5f;
-                UnityEngine.Object found = FindObjectOfType(_buildingType);
-                _building = found as Component;
+                _building = FindObjectOfType(_buildingType) as Component;
                 // An existing board is reused; one is built only when none exists.
                 if (_building != null && _board == null) { BuildBoard(); }
             }
@@ -105,8 +104,7 @@ namespace LethalCasinoTracker
 
             _text = LCStyle.Text(_board.transform, "Text", 22f, TextAlignmentOptions.TopLeft, false);
             _text.color = new Color(0.88f, 0.93f, 0.83f);
-            RectTransform rt = _text.rectTransform;
-            LCStyle.Stretch(rt, 26f, 22f);
+            LCStyle.Stretch(_text.rectTransform, 26f, 22f);
             _dirty = true;
             Plugin.Log.LogInfo("Chalkboard spawned at casino " + _building.transform.position.ToString("F1"));
         }

@@ -80,8 +80,7 @@ namespace LethalCasinoTracker
                 // A ulong id above long.MaxValue becomes negative here; the cast back in OnDelta
                 // restores it.
                 string json = JsonUtility.ToJson(new DeltaMsg { id = (long)id, delta = delta, game = (int)game, inst = instId, name = username ?? "" });
-                System.Collections.Generic.IReadOnlyList<ulong> ids = nm.ConnectedClientsIds;
-                foreach (ulong cid in ids)
+                foreach (ulong cid in nm.ConnectedClientsIds)
                 {
                     if (cid == NetworkManager.ServerClientId) { continue; }
                     Send(MsgDelta, cid, json);
