@@ -121,14 +121,14 @@ namespace LethalCasinoTracker
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             sb.Append(LCStyle.Tag("ALL-TIME CASINO RECORDS", LCStyle.Header)).Append('\n');
             sb.Append(rule).Append('\n');
-            Color name = new Color(0.88f, 0.93f, 0.83f);
+            Color nameColor = new Color(0.88f, 0.93f, 0.83f);
             sb.Append(LCStyle.Tag("BIGGEST WIN", LCStyle.Dim)).Append("<pos=38%>");
             // A best win of 0 (no one has won yet) shows "-" instead of a name.
-            if (biggestWin != null && biggestWin.biggestSingleWin > 0) { sb.Append(LCStyle.Tag(Trunc(biggestWin.username, 11), name)).Append("<pos=70%>").Append(LCStyle.Tag("+" + biggestWin.biggestSingleWin.ToString("N0"), LCStyle.Up)); }
+            if (biggestWin != null && biggestWin.biggestSingleWin > 0) { sb.Append(LCStyle.Tag(Trunc(biggestWin.username, 11), nameColor)).Append("<pos=70%>").Append(LCStyle.Tag("+" + biggestWin.biggestSingleWin.ToString("N0"), LCStyle.Up)); }
             else { sb.Append(LCStyle.Tag("-", LCStyle.Dim)); }
             sb.Append('\n');
             sb.Append(LCStyle.Tag("BIGGEST LOSS", LCStyle.Dim)).Append("<pos=38%>");
-            if (biggestLoss != null && biggestLoss.biggestSingleLoss > 0) { sb.Append(LCStyle.Tag(Trunc(biggestLoss.username, 11), name)).Append("<pos=70%>").Append(LCStyle.Tag("-" + biggestLoss.biggestSingleLoss.ToString("N0"), LCStyle.Down)); }
+            if (biggestLoss != null && biggestLoss.biggestSingleLoss > 0) { sb.Append(LCStyle.Tag(Trunc(biggestLoss.username, 11), nameColor)).Append("<pos=70%>").Append(LCStyle.Tag("-" + biggestLoss.biggestSingleLoss.ToString("N0"), LCStyle.Down)); }
             else { sb.Append(LCStyle.Tag("-", LCStyle.Dim)); }
             sb.Append('\n');
             sb.Append(rule).Append('\n');
