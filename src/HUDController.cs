@@ -6,9 +6,9 @@ using UnityEngine.UI;
 
 namespace LethalCasinoTracker
 {
+    /// <summary>Compact crew HUD shown at the Gordion company building: each player's crew-net this session + the crew total.</summary>
     public class HUDController : MonoBehaviour
     {
-        /// <summary>Compact crew HUD shown at the Gordion company building: each player's crew-net this session + the crew total.</summary>
         private GameObject _root;
         private RectTransform _panel;
         private RawImage _scan;
